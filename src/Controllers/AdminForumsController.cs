@@ -47,7 +47,7 @@ namespace Project4Geeks.Controllers
                     return HttpNotFound();
                 }
                 question.AID = 1;
-                db.Entry(question).State = System.Data.EntityState.Modified;
+                db.Entry(question).State = EntityState.Modified;
                 db.SaveChanges();
                 return RedirectToAction("Index");
             }

@@ -66,7 +66,7 @@ namespace Project4Geeks.Controllers
                 }
 
                 project.AID = 1;
-                db.Entry(project).State = System.Data.EntityState.Modified;
+                db.Entry(project).State = EntityState.Modified;
                 db.SaveChanges();
                 return RedirectToAction("index");
             }
@@ -168,7 +168,7 @@ namespace Project4Geeks.Controllers
             {
                 if (ModelState.IsValid)
                 {
-                    db.Entry(project).State = System.Data.EntityState.Modified;
+                    db.Entry(project).State = EntityState.Modified;
                     db.SaveChanges();
                     return RedirectToAction("Index");
                 }

@@ -98,3 +98,79 @@ namespace Project4Geeks.Models
         public virtual ICollection<Question> Questions { get; set; }
     }
 }
+namespace Project4Geeks.Models
+{
+    using System;
+    using System.Collections.Generic;
+    
+    public partial class Admin
+    {
+        public int AID { get; set; }
+        public string Name { get; set; }
+        public string Password { get; set; }
+    }
+    
+    public partial class Language
+    {
+        public int LID { get; set; }
+        public string Language1 { get; set; }
+    }
+    
+    public partial class Article
+    {
+        public int ArID { get; set; }
+        public int UID { get; set; }
+        public int LID { get; set; }
+        public Nullable<int> AID { get; set; }
+        public string Title { get; set; }
+        public string Description { get; set; }
+    
+        public virtual Admin Admin { get; set; }
+        public virtual Language Language { get; set; }
+        public virtual User User { get; set; }
+    }
+    
+    public partial class Answer
+    {
+        public int AnsID { get; set; }
+        public int QID { get; set; }
+        public int UID { get; set; }
+    }
+    
+    public partial class Comment
+    {
+        public int CID { get; set; }
+        public int UID { get; set; }
+    }
+    
+    public partial class AFile
+    {
+        public int AFID { get; set; }
+        public int UID { get; set; }
+    }
+    
+    public partial class PFile
+    {
+        public int PFID { get; set; }
+        public int PID { get; set; }
+        public int UID { get; set; }
+    }
+    
+    public class Information
+    {
+        public Information() { }
+    
+        public Information(string title, string description, string button, string link)
+        {
+            this.Title = title;
+            this.Description = description;
+            this.button = button;
+            this.link = link;
+        }
+    
+        public string Title { get; set; }
+        public string Description { get; set; }
+        public string button { get; set; }
+        public string link { get; set; }
+    }
+}

@@ -1,0 +1,1 @@
+<%@ Application Codebehind="Global.asax.cs" Inherits="Project4Geeks.MvcApplication" Language="C#" %>
