@@ -86,7 +86,7 @@ namespace Project4Geeks.Controllers
             {
                 HttpPostedFileBase file = Request.Files[i];
                 string[] test2 = file.ContentType.Split('/');                
-                string fileName = "~\\Content\\Files\\" + temp.RollNo + "." + test2[1];                
+                string fileName = "~/Content/Files/" + temp.RollNo + "." + test2[1];                
                 temp.Image =  "/Content/Files/" +temp.RollNo + "." + test2[1];
                 file.SaveAs(Server.MapPath(fileName));
             }

@@ -64,7 +64,7 @@ namespace Project4Geeks.Controllers
                 {
                     continue;
                 }
-                var temp1 = "~\\Content\\Files\\" + fileName;
+                var temp1 = "~/Content/Files/" + fileName;
                 obj.Image = "/Content/Files/" + fileName;
                 file.SaveAs(Server.MapPath(temp1));
             }

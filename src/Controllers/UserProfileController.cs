@@ -97,7 +97,7 @@ namespace Project4Geeks.Controllers
                         {
                             continue;
                         }
-                        var temp = "~\\Content\\Files\\" + fileName;
+                        var temp = "~/Content/Files/" + fileName;
                         user.Image = "/Content/Files/" + fileName;
                         file.SaveAs(Server.MapPath(temp));
                     }

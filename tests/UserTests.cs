@@ -1,0 +1,147 @@
+using System;
+using System.Net.Http;
+using System.Threading.Tasks;
+using Xunit;
+
+namespace Project4Geeks.Tests
+{
+    [Collection("site")]
+    public class UserTests
+    {
+        readonly Site site;
+        public UserTests(Site site)
+        {
+            this.site = site;
+            site.Sql("INSERT INTO Languages (LID, Language1) SELECT 1, 'C#' WHERE NOT EXISTS (SELECT 1 FROM Languages WHERE LID = 1)");
+        }
+
+        static string NewEmail() => Guid.NewGuid().ToString("N") + "@example.org";
+
+        async Task<Page> Register(HttpClient browser, string email, params (string, string, string)[] photo) =>
+            await browser.PostFiles("/Home/RegisterUser",
+                new[] { ("Fname", "Ann"), ("Lname", "Lee"), ("Email", email), ("pass", "secret") }, photo);
+
+        // A registered and logged-in user's browser.
+        async Task<(HttpClient, int)> LoggedIn()
+        {
+            var browser = site.Browser();
+            var email = NewEmail();
+            await Register(browser, email);
+            var page = await browser.Post("/Home/LoginValidate", ("email", email), ("password", "secret"));
+            return (browser, int.Parse(page.Path.Substring("/UserProfile/Index/".Length)));
+        }
+
+        async Task<int> Write(HttpClient browser, string title)
+        {
+            var form = await browser.Open("/UserArticles/Create");
+            await browser.Post("/UserArticles/Create", ("__RequestVerificationToken", form.Token()),
+                ("Title", title), ("LID", "1"), ("Description", "Text of " + title));
+            return int.Parse(site.Sql($"SELECT ArID FROM Articles WHERE Title = '{title}'"));
+        }
+
+        [Fact]
+        public async Task RegisterRefusesTakenEmail()
+        {
+            var email = NewEmail();
+            Assert.Equal("/Home/Information", (await Register(site.Browser(), email, ("photo", "me.png", "image/png"))).Path);
+            Assert.Equal($"Ann|Lee|secret|/Content/Files/{email}.png", site.Sql($"SELECT FName, LName, Password, Image FROM Users WHERE RollNo = '{email}'"));
+            var again = await Register(site.Browser(), email.ToUpper());
+            Assert.Equal("/Home/Error", again.Path);
+            Assert.Contains("This Email already exists!", again.Html);
+        }
+
+        [Fact]
+        public async Task LogInWithEmailInAnyCaseAndRefuseWrongPassword()
+        {
+            var browser = site.Browser();
+            var email = NewEmail();
+            await Register(browser, email);
+            var wrong = await browser.Post("/Home/LoginValidate", ("email", email), ("password", "wrong"));
+            Assert.Equal("/Home/Error", wrong.Path);
+            Assert.Contains("Invalid Username or password", wrong.Html);
+            var page = await browser.Post("/Home/LoginValidate", ("email", email), ("password", "secret"));
+            Assert.StartsWith("/UserProfile/Index/", page.Path);
+            Assert.Contains("Ann Lee", page.Html);
+        }
+
+        [Fact]
+        public async Task LogOutEndsTheSession()
+        {
+            var (browser, uid) = await LoggedIn();
+            Assert.Equal("/", (await browser.Open("/Home/Logout")).Path);
+            Assert.Equal("/Home/Error", (await browser.Open($"/UserProfile/Index/{uid}")).Path);
+        }
+
+        [Fact]
+        public async Task ProfilePagesShowTheUser()
+        {
+            var (browser, uid) = await LoggedIn();
+            var (_, other) = await LoggedIn();
+            site.Sql($"UPDATE Users SET FName = 'Otto' WHERE UID = {other}");
+            Assert.Contains($"href=\"/UserProfile/Edit/{uid}\"", (await browser.Open($"/UserProfile/Index/{uid}")).Html);
+            Assert.Contains("<h2>Otto Lee</h2>", (await browser.Open($"/UserProfile/Details/{other}")).Html);
+            Assert.Contains("Context not found!", (await browser.Open("/UserProfile/Details/999999")).Html);
+        }
+
+        [Fact]
+        public async Task EditProfileWithNewPhoto()
+        {
+            var (browser, uid) = await LoggedIn();
+            var form = await browser.Open($"/UserProfile/Edit/{uid}");
+            var email = site.Sql($"SELECT RollNo FROM Users WHERE UID = {uid}");
+            var page = await browser.PostFiles($"/UserProfile/Edit/{uid}", new[] {
+                ("__RequestVerificationToken", form.Token()), ("UID", uid.ToString()), ("RollNo", email), ("Image", ""),
+                ("FName", "Anna"), ("LName", "Lee"), ("Password", "secret"), ("Introduction", "I write C#.") },
+                ("photo", "new.jpg", "image/jpeg"));
+            Assert.Equal($"/UserProfile/Index/{uid}", page.Path);
+            var details = (await browser.Open($"/UserProfile/Details/{uid}")).Html;
+            Assert.Contains("<h2>Anna Lee</h2>", details);
+            Assert.Contains("I write C#.", details);
+            Assert.Contains($"<img src=\"/Content/Files/{email}.jpeg\"", details);
+            var photo = await browser.GetAsync($"/Content/Files/{email}.jpeg");
+            Assert.Equal("image/jpeg", photo.Content.Headers.ContentType.MediaType);
+        }
+
+        [Fact]
+        public async Task ArticleIsListedOnlyOnceApproved()
+        {
+            var (browser, _) = await LoggedIn();
+            var id = await Write(browser, "Pending " + Guid.NewGuid());
+            Assert.Equal("", site.Sql($"SELECT AID FROM Articles WHERE ArID = {id}"));
+            Assert.DoesNotContain($"/UserArticles/Details/{id}\"", (await browser.Open("/UserArticles/Index")).Html);
+            site.Sql($"UPDATE Articles SET AID = 1 WHERE ArID = {id}");
+            Assert.Contains($"/UserArticles/Details/{id}\"", (await browser.Open("/UserArticles/Index")).Html);
+            Assert.Contains("By Ann Lee, on C#", (await browser.Open($"/UserArticles/Details/{id}")).Html);
+        }
+
+        [Fact]
+        public async Task EditAndDeleteOwnArticle()
+        {
+            var (browser, uid) = await LoggedIn();
+            var id = await Write(browser, "Mine " + Guid.NewGuid());
+            var form = await browser.Open($"/UserArticles/Edit/{id}");
+            var page = await browser.Post($"/UserArticles/Edit/{id}", ("__RequestVerificationToken", form.Token()),
+                ("ArID", id.ToString()), ("UID", uid.ToString()), ("AID", ""), ("Title", "Renamed"), ("LID", "1"), ("Description", "New"));
+            Assert.Equal("/UserArticles", page.Path);
+            Assert.Equal($"{uid}||Renamed|New", site.Sql($"SELECT UID, AID, Title, Description FROM Articles WHERE ArID = {id}"));
+            Assert.Contains($"/UserArticles/DeleteConfirmed/{id}\"", (await browser.Open($"/UserArticles/Delete/{id}")).Html);
+            Assert.Equal("/UserArticles", (await browser.Open($"/UserArticles/DeleteConfirmed/{id}")).Path);
+            Assert.Equal("0", site.Sql($"SELECT COUNT(*) FROM Articles WHERE ArID = {id}"));
+        }
+
+        [Fact]
+        public async Task AnotherUsersArticleIsRefused()
+        {
+            var (owner, _) = await LoggedIn();
+            var id = await Write(owner, "Theirs " + Guid.NewGuid());
+            var (browser, uid) = await LoggedIn();
+            Assert.Contains("You are not aurthorized to edit this context.", (await browser.Open($"/UserArticles/Edit/{id}")).Html);
+            var form = await browser.Open("/UserArticles/Create");
+            var posted = await browser.Post($"/UserArticles/Edit/{id}", ("__RequestVerificationToken", form.Token()),
+                ("ArID", id.ToString()), ("UID", uid.ToString()), ("Title", "Taken"), ("LID", "1"));
+            Assert.Contains("You are not aurthorized to edit this context.", posted.Html);
+            Assert.Contains("You are not aurthorized to delete this context.", (await browser.Open($"/UserArticles/DeleteConfirmed/{id}")).Html);
+            Assert.Equal("1", site.Sql($"SELECT COUNT(*) FROM Articles WHERE ArID = {id} AND Title NOT LIKE 'Taken'"));
+        }
+    }
+}
