@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
@@ -11,8 +12,8 @@ using Xunit;
 
 namespace Project4Geeks.Tests
 {
-    // Starts the site the README's way (start.sh) on its own port with a fresh database,
-    // and hands out browsers: HttpClients with a cookie jar that follow redirects.
+    // Starts the site the README's way (start.sh) on its own port with a fresh database that
+    // has one language, and hands out browsers: HttpClients with a cookie jar that follow redirects.
     public sealed class Site : IDisposable
     {
         const int Port = 18080;
@@ -33,11 +34,13 @@ namespace Project4Geeks.Tests
             {
                 try
                 {
-                    if (browser.GetAsync("/").Result.IsSuccessStatusCode) return;
+                    if (browser.GetAsync("/").Result.IsSuccessStatusCode) break;
                 }
-                catch (AggregateException) when (i < 180 && !process.HasExited) { }
+                catch (AggregateException) { }
+                if (i == 180 || process.HasExited) throw new InvalidOperationException("The site did not start.");
                 Thread.Sleep(1000);
             }
+            Sql("INSERT INTO Languages (LID, Language1) VALUES (1, 'C#')");
         }
 
         static string FindRoot()
@@ -82,7 +85,7 @@ namespace Project4Geeks.Tests
 
         public static async Task<Page> Post(this HttpClient browser, string url, params (string, string)[] fields) =>
             await Read(await browser.PostAsync(url,
-                new FormUrlEncodedContent(fields.Select(f => new System.Collections.Generic.KeyValuePair<string, string>(f.Item1, f.Item2)))));
+                new FormUrlEncodedContent(fields.Select(f => new KeyValuePair<string, string>(f.Item1, f.Item2)))));
 
         // Posts a multipart form: fields, then each file as (input name, file name, content type).
         public static async Task<Page> PostFiles(this HttpClient browser, string url, (string, string)[] fields, params (string, string, string)[] files)
@@ -98,9 +101,23 @@ namespace Project4Geeks.Tests
             return await Read(await browser.PostAsync(url, form));
         }
 
-        // The anti-forgery token of the page's form.
-        public static string Token(this Page page) =>
-            Regex.Match(page.Html, "name=\"__RequestVerificationToken\" type=\"hidden\" value=\"([^\"]+)\"").Groups[1].Value;
+        // What a browser posts from the page's forms: each named input, selected option and
+        // text area (an unselected list sends its first option), with the given changes.
+        public static (string, string)[] Form(this Page page, params (string, string)[] changes)
+        {
+            var fields = new Dictionary<string, string>();
+            string Attribute(string tag, string name) => Regex.Match(tag, $" {name}=\"([^\"]*)\"").Groups[1].Value;
+            foreach (Match input in Regex.Matches(page.Html, "<input [^>]*>"))
+                if (Attribute(input.Value, "name") != "" && !Regex.IsMatch(input.Value, "type=\"(submit|file)\""))
+                    fields[Attribute(input.Value, "name")] = Attribute(input.Value, "value");
+            foreach (Match select in Regex.Matches(page.Html, "<select [^>]*name=\"([^\"]+)\"[^>]*>(.*?)</select>", RegexOptions.Singleline))
+                fields[select.Groups[1].Value] = Regex.Matches(select.Groups[2].Value, "<option[^>]*>")
+                    .Select(o => o.Value).OrderBy(o => !o.Contains("selected")).Select(o => Attribute(o, "value")).First();
+            foreach (Match area in Regex.Matches(page.Html, "<textarea [^>]*name=\"([^\"]+)\"[^>]*>\r?\n?(.*?)</textarea>", RegexOptions.Singleline))
+                fields[area.Groups[1].Value] = area.Groups[2].Value;
+            foreach (var (name, value) in changes) fields[name] = value;
+            return fields.Select(f => (f.Key, f.Value)).ToArray();
+        }
 
         static async Task<Page> Read(HttpResponseMessage response)
         {

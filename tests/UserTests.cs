@@ -9,11 +9,7 @@ namespace Project4Geeks.Tests
     public class UserTests
     {
         readonly Site site;
-        public UserTests(Site site)
-        {
-            this.site = site;
-            site.Sql("INSERT INTO Languages (LID, Language1) SELECT 1, 'C#' WHERE NOT EXISTS (SELECT 1 FROM Languages WHERE LID = 1)");
-        }
+        public UserTests(Site site) => this.site = site;
 
         static string NewEmail() => Guid.NewGuid().ToString("N") + "@example.org";
 
@@ -34,8 +30,7 @@ namespace Project4Geeks.Tests
         async Task<int> Write(HttpClient browser, string title)
         {
             var form = await browser.Open("/UserArticles/Create");
-            await browser.Post("/UserArticles/Create", ("__RequestVerificationToken", form.Token()),
-                ("Title", title), ("LID", "1"), ("Description", "Text of " + title));
+            await browser.Post("/UserArticles/Create", form.Form(("Title", title), ("Description", "Text of " + title)));
             return int.Parse(site.Sql($"SELECT ArID FROM Articles WHERE Title = '{title}'"));
         }
 
@@ -89,9 +84,7 @@ namespace Project4Geeks.Tests
             var (browser, uid) = await LoggedIn();
             var form = await browser.Open($"/UserProfile/Edit/{uid}");
             var email = site.Sql($"SELECT RollNo FROM Users WHERE UID = {uid}");
-            var page = await browser.PostFiles($"/UserProfile/Edit/{uid}", new[] {
-                ("__RequestVerificationToken", form.Token()), ("UID", uid.ToString()), ("RollNo", email), ("Image", ""),
-                ("FName", "Anna"), ("LName", "Lee"), ("Password", "secret"), ("Introduction", "I write C#.") },
+            var page = await browser.PostFiles($"/UserProfile/Edit/{uid}", form.Form(("FName", "Anna"), ("Introduction", "I write C#.")),
                 ("photo", "new.jpg", "image/jpeg"));
             Assert.Equal($"/UserProfile/Index/{uid}", page.Path);
             var details = (await browser.Open($"/UserProfile/Details/{uid}")).Html;
@@ -119,11 +112,11 @@ namespace Project4Geeks.Tests
         {
             var (browser, uid) = await LoggedIn();
             var id = await Write(browser, "Mine " + Guid.NewGuid());
+            site.Sql($"UPDATE Articles SET AID = 1 WHERE ArID = {id}");
             var form = await browser.Open($"/UserArticles/Edit/{id}");
-            var page = await browser.Post($"/UserArticles/Edit/{id}", ("__RequestVerificationToken", form.Token()),
-                ("ArID", id.ToString()), ("UID", uid.ToString()), ("AID", ""), ("Title", "Renamed"), ("LID", "1"), ("Description", "New"));
+            var page = await browser.Post($"/UserArticles/Edit/{id}", form.Form(("Title", "Renamed"), ("Description", "New")));
             Assert.Equal("/UserArticles", page.Path);
-            Assert.Equal($"{uid}||Renamed|New", site.Sql($"SELECT UID, AID, Title, Description FROM Articles WHERE ArID = {id}"));
+            Assert.Equal($"{uid}|1|Renamed|New", site.Sql($"SELECT UID, AID, Title, Description FROM Articles WHERE ArID = {id}"));
             Assert.Contains($"/UserArticles/DeleteConfirmed/{id}\"", (await browser.Open($"/UserArticles/Delete/{id}")).Html);
             Assert.Equal("/UserArticles", (await browser.Open($"/UserArticles/DeleteConfirmed/{id}")).Path);
             Assert.Equal("0", site.Sql($"SELECT COUNT(*) FROM Articles WHERE ArID = {id}"));
@@ -137,8 +130,7 @@ namespace Project4Geeks.Tests
             var (browser, uid) = await LoggedIn();
             Assert.Contains("You are not aurthorized to edit this context.", (await browser.Open($"/UserArticles/Edit/{id}")).Html);
             var form = await browser.Open("/UserArticles/Create");
-            var posted = await browser.Post($"/UserArticles/Edit/{id}", ("__RequestVerificationToken", form.Token()),
-                ("ArID", id.ToString()), ("UID", uid.ToString()), ("Title", "Taken"), ("LID", "1"));
+            var posted = await browser.Post($"/UserArticles/Edit/{id}", form.Form(("ArID", id.ToString()), ("UID", uid.ToString()), ("Title", "Taken")));
             Assert.Contains("You are not aurthorized to edit this context.", posted.Html);
             Assert.Contains("You are not aurthorized to delete this context.", (await browser.Open($"/UserArticles/DeleteConfirmed/{id}")).Html);
             Assert.Equal("1", site.Sql($"SELECT COUNT(*) FROM Articles WHERE ArID = {id} AND Title NOT LIKE 'Taken'"));
