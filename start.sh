@@ -7,7 +7,7 @@ cd "$(dirname "$0")"
 HERE=$(pwd)
 PORT=${PORT:-8080}
 RUN=${RUN_DIR:-$HERE/.run/$PORT}
-export P4G_DATA="${P4G_DATA:-$HERE/src/App_Data}/"
+export P4G_DATA="${P4G_DATA:-$HERE/src/App_Data}"
 mkdir -p "$RUN/tmp" "$P4G_DATA"
 dotnet build src -nologo -v q
 [ -f "$P4G_DATA/projects4geeks.db" ] || sqlite3 "$P4G_DATA/projects4geeks.db" < src/App_Data/schema.sql
