@@ -20,7 +20,7 @@ namespace Project4Geeks.Tests
 
         string NewUser()
         {
-            var email = Guid.NewGuid().ToString("N") + "@example.org";
+            var email = Site.NewEmail();
             return site.Sql($"INSERT INTO Users (FName, LName, RollNo, Password) VALUES ('Ann', 'Lee', '{email}', 'x'); SELECT last_insert_rowid();");
         }
 
@@ -49,7 +49,7 @@ namespace Project4Geeks.Tests
         public async Task CreateUserRefusesTakenEmailAndSecondImage()
         {
             var browser = await Admin();
-            var email = Guid.NewGuid().ToString("N") + "@example.org";
+            var email = Site.NewEmail();
             var fields = new[] { ("Fname", "Cy"), ("Lname", "Dee"), ("Email", email), ("pass", "pw") };
             var page = await browser.PostFiles("/AdminUsers/CreateUser", fields, ("photo", "cy.png", "image/png"));
             Assert.Contains($"<td>{email}</td>", page.Html);

@@ -50,6 +50,8 @@ namespace Project4Geeks.Tests
             return dir;
         }
 
+        public static string NewEmail() => Guid.NewGuid().ToString("N") + "@example.org";
+
         public HttpClient Browser() =>
             new HttpClient(new HttpClientHandler { CookieContainer = new CookieContainer() })
             { BaseAddress = new Uri($"http://127.0.0.1:{Port}") };

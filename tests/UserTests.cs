@@ -11,8 +11,6 @@ namespace Project4Geeks.Tests
         readonly Site site;
         public UserTests(Site site) => this.site = site;
 
-        static string NewEmail() => Guid.NewGuid().ToString("N") + "@example.org";
-
         async Task<Page> Register(HttpClient browser, string email, params (string, string, string)[] photo) =>
             await browser.PostFiles("/Home/RegisterUser",
                 new[] { ("Fname", "Ann"), ("Lname", "Lee"), ("Email", email), ("pass", "secret") }, photo);
@@ -21,7 +19,7 @@ namespace Project4Geeks.Tests
         async Task<(HttpClient, int)> LoggedIn()
         {
             var browser = site.Browser();
-            var email = NewEmail();
+            var email = Site.NewEmail();
             await Register(browser, email);
             var page = await browser.Post("/Home/LoginValidate", ("email", email), ("password", "secret"));
             return (browser, int.Parse(page.Path.Substring("/UserProfile/Index/".Length)));
@@ -37,7 +35,7 @@ namespace Project4Geeks.Tests
         [Fact]
         public async Task RegisterRefusesTakenEmail()
         {
-            var email = NewEmail();
+            var email = Site.NewEmail();
             Assert.Equal("/Home/Information", (await Register(site.Browser(), email, ("photo", "me.png", "image/png"))).Path);
             Assert.Equal($"Ann|Lee|secret|/Content/Files/{email}.png", site.Sql($"SELECT FName, LName, Password, Image FROM Users WHERE RollNo = '{email}'"));
             var again = await Register(site.Browser(), email.ToUpper());
@@ -49,7 +47,7 @@ namespace Project4Geeks.Tests
         public async Task LogInWithEmailInAnyCaseAndRefuseWrongPassword()
         {
             var browser = site.Browser();
-            var email = NewEmail();
+            var email = Site.NewEmail();
             await Register(browser, email);
             var wrong = await browser.Post("/Home/LoginValidate", ("email", email), ("password", "wrong"));
             Assert.Equal("/Home/Error", wrong.Path);
