@@ -1,4 +1,5 @@
 using System;
+using System.Net;
 using System.Net.Http;
 using System.Threading.Tasks;
 using Xunit;
@@ -72,9 +73,11 @@ namespace Project4Geeks.Tests
             await browser.Post($"/AdminUsers/Edit/{uid}", form.Form(("FName", "Bo"), ("RollNo", "bo" + uid), ("Password", "y"), ("Introduction", "Hi")));
             Assert.Equal($"Bo|Lee|bo{uid}|y|Hi|", site.Sql($"SELECT FName, LName, RollNo, Password, Introduction, Image FROM Users WHERE UID = {uid}"));
             site.Sql($"INSERT INTO Articles (UID, LID) VALUES ({uid}, 1); INSERT INTO Questions (UID, LID) VALUES ({uid}, 1);");
-            Assert.Contains($"/AdminUsers/DeleteConfirmed/{uid}\"", (await browser.Open($"/AdminUsers/Delete/{uid}")).Html);
-            Assert.Equal("/AdminUsers", (await browser.Open($"/AdminUsers/DeleteConfirmed/{uid}")).Path);
+            var delete = await browser.Open($"/AdminUsers/Delete/{uid}");
+            Assert.Equal(HttpStatusCode.NotFound, (await browser.GetAsync($"/AdminUsers/DeleteConfirmed/{uid}")).StatusCode);
+            Assert.Equal("/AdminUsers", (await browser.Submit(delete, $"/AdminUsers/DeleteConfirmed/{uid}")).Path);
             Assert.Equal("0", site.Sql($"SELECT (SELECT COUNT(*) FROM Users WHERE UID = {uid}) + (SELECT COUNT(*) FROM Articles WHERE UID = {uid}) + (SELECT COUNT(*) FROM Questions WHERE UID = {uid})"));
+            Assert.Equal(HttpStatusCode.NotFound, (await browser.Send($"/AdminUsers/DeleteConfirmed/{uid}", delete.Form())).StatusCode);
         }
 
         [Theory]
@@ -91,7 +94,8 @@ namespace Project4Geeks.Tests
             Assert.Contains($"/{controller}/Approve/{id}\"", pending.Html);
             Assert.Contains($"/{controller}/Approve/{id}\"", (await browser.Open($"/{controller}/Details/{id}?Approved=False")).Html);
 
-            Assert.DoesNotContain($"/{controller}/Details/{id}?", (await browser.Open($"/{controller}/Approve/{id}")).Html);
+            Assert.Equal(HttpStatusCode.NotFound, (await browser.GetAsync($"/{controller}/Approve/{id}")).StatusCode);
+            Assert.DoesNotContain($"/{controller}/Details/{id}?", (await browser.Submit(pending, $"/{controller}/Approve/{id}")).Html);
             Assert.Contains($"/{controller}/Details/{id}?Approved=True\"", (await browser.Open($"/{controller}/Approved")).Html);
             Assert.DoesNotContain($"/{controller}/Approve/{id}\"", (await browser.Open($"/{controller}/Details/{id}?Approved=True")).Html);
 
@@ -99,8 +103,7 @@ namespace Project4Geeks.Tests
             await browser.Post($"/{controller}/Edit/{id}", form.Form(("AID", "1"), ("Description", "Second")));
             Assert.Equal($"{uid}|1|Second", site.Sql($"SELECT UID, AID, Description FROM {table} WHERE {key} = {id}"));
 
-            Assert.Contains($"/{controller}/DeleteConfirmed/{id}\"", (await browser.Open($"/{controller}/Delete/{id}")).Html);
-            await browser.Open($"/{controller}/DeleteConfirmed/{id}");
+            await browser.Submit(await browser.Open($"/{controller}/Delete/{id}"), $"/{controller}/DeleteConfirmed/{id}");
             Assert.Equal("0", site.Sql($"SELECT COUNT(*) FROM {table} WHERE {key} = {id}"));
         }
 
@@ -112,16 +115,16 @@ namespace Project4Geeks.Tests
             var ids = site.Sql($"INSERT INTO Questions (LID, UID, Title, Statement) VALUES (1, {uid}, 'Kept', 'How?'), (1, {uid}, 'Dropped', 'Why?'); " +
                 $"INSERT INTO Answers (QID, UID) SELECT QID, {uid} FROM Questions WHERE UID = {uid}; SELECT QID FROM Questions WHERE UID = {uid} ORDER BY QID;").Split('\n');
             var pending = await browser.Open("/AdminForums/Index");
-            Assert.Contains($"/AdminForums/DeleteConfirmed/{ids[1]}?page=Index\"", pending.Html);
             Assert.Contains("How?", (await browser.Open($"/AdminForums/Details/{ids[0]}?Approved=False")).Html);
 
-            Assert.Equal("/AdminForums", (await browser.Open($"/AdminForums/Approve/{ids[0]}")).Path);
+            Assert.Equal("/AdminForums", (await browser.Submit(pending, $"/AdminForums/Approve/{ids[0]}")).Path);
             var approved = await browser.Open("/AdminForums/Approved");
             Assert.Contains($"/AdminForums/Details/{ids[0]}?Approved=True\"", approved.Html);
-            Assert.Contains($"/AdminForums/DeleteConfirmed/{ids[0]}?page=Approved\"", (await browser.Open($"/AdminForums/Details/{ids[0]}?Approved=True")).Html);
+            var details = await browser.Open($"/AdminForums/Details/{ids[0]}?Approved=True");
 
-            Assert.Equal("/AdminForums", (await browser.Open($"/AdminForums/DeleteConfirmed/{ids[1]}?page=Index")).Path);
-            Assert.Equal("/AdminForums/Approved", (await browser.Open($"/AdminForums/DeleteConfirmed/{ids[0]}?page=Approved")).Path);
+            Assert.Equal(HttpStatusCode.NotFound, (await browser.GetAsync($"/AdminForums/DeleteConfirmed/{ids[1]}?page=Index")).StatusCode);
+            Assert.Equal("/AdminForums", (await browser.Submit(pending, $"/AdminForums/DeleteConfirmed/{ids[1]}?page=Index")).Path);
+            Assert.Equal("/AdminForums/Approved", (await browser.Submit(details, $"/AdminForums/DeleteConfirmed/{ids[0]}?page=Approved")).Path);
             Assert.Equal("0", site.Sql($"SELECT (SELECT COUNT(*) FROM Questions WHERE UID = {uid}) + (SELECT COUNT(*) FROM Answers WHERE UID = {uid})"));
         }
     }

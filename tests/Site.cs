@@ -86,8 +86,17 @@ namespace Project4Geeks.Tests
             await Read(await browser.GetAsync(url));
 
         public static async Task<Page> Post(this HttpClient browser, string url, params (string, string)[] fields) =>
-            await Read(await browser.PostAsync(url,
-                new FormUrlEncodedContent(fields.Select(f => new KeyValuePair<string, string>(f.Item1, f.Item2)))));
+            await Read(await browser.Send(url, fields));
+
+        public static Task<HttpResponseMessage> Send(this HttpClient browser, string url, params (string, string)[] fields) =>
+            browser.PostAsync(url, new FormUrlEncodedContent(fields.Select(f => new KeyValuePair<string, string>(f.Item1, f.Item2))));
+
+        // Clicks the button of the page's form that posts to action.
+        public static async Task<Page> Submit(this HttpClient browser, Page page, string action)
+        {
+            Assert.Contains($"<form action=\"{action}\" method=\"post\">", page.Html);
+            return await browser.Post(action, page.Form());
+        }
 
         // Posts a multipart form: fields, then each file as (input name, file name, content type).
         public static async Task<Page> PostFiles(this HttpClient browser, string url, (string, string)[] fields, params (string, string, string)[] files)

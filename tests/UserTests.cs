@@ -1,4 +1,5 @@
 using System;
+using System.Net;
 using System.Net.Http;
 using System.Threading.Tasks;
 using Xunit;
@@ -115,9 +116,11 @@ namespace Project4Geeks.Tests
             var page = await browser.Post($"/UserArticles/Edit/{id}", form.Form(("Title", "Renamed"), ("Description", "New")));
             Assert.Equal("/UserArticles", page.Path);
             Assert.Equal($"{uid}|1|Renamed|New", site.Sql($"SELECT UID, AID, Title, Description FROM Articles WHERE ArID = {id}"));
-            Assert.Contains($"/UserArticles/DeleteConfirmed/{id}\"", (await browser.Open($"/UserArticles/Delete/{id}")).Html);
-            Assert.Equal("/UserArticles", (await browser.Open($"/UserArticles/DeleteConfirmed/{id}")).Path);
+            var delete = await browser.Open($"/UserArticles/Delete/{id}");
+            Assert.Equal(HttpStatusCode.NotFound, (await browser.GetAsync($"/UserArticles/DeleteConfirmed/{id}")).StatusCode);
+            Assert.Equal("/UserArticles", (await browser.Submit(delete, $"/UserArticles/DeleteConfirmed/{id}")).Path);
             Assert.Equal("0", site.Sql($"SELECT COUNT(*) FROM Articles WHERE ArID = {id}"));
+            Assert.Contains("Context not found!", (await browser.Submit(delete, $"/UserArticles/DeleteConfirmed/{id}")).Html);
         }
 
         [Fact]
@@ -130,7 +133,8 @@ namespace Project4Geeks.Tests
             var form = await browser.Open("/UserArticles/Create");
             var posted = await browser.Post($"/UserArticles/Edit/{id}", form.Form(("ArID", id.ToString()), ("UID", uid.ToString()), ("Title", "Taken")));
             Assert.Contains("You are not aurthorized to edit this context.", posted.Html);
-            Assert.Contains("You are not aurthorized to delete this context.", (await browser.Open($"/UserArticles/DeleteConfirmed/{id}")).Html);
+            var delete = await browser.Open($"/UserArticles/Delete/{id}");
+            Assert.Contains("You are not aurthorized to delete this context.", (await browser.Submit(delete, $"/UserArticles/DeleteConfirmed/{id}")).Html);
             Assert.Equal("1", site.Sql($"SELECT COUNT(*) FROM Articles WHERE ArID = {id} AND Title NOT LIKE 'Taken'"));
         }
     }

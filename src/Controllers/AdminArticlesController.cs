@@ -30,6 +30,8 @@ namespace Project4Geeks.Controllers
             }
             return RedirectToAction("Error", "Admin", LoginToContinue);
         }
+        [HttpPost]
+        [ValidateAntiForgeryToken]
         public ActionResult Approve(int id)
         {
             if (Session["AdminData"] != null)
@@ -161,11 +163,17 @@ namespace Project4Geeks.Controllers
             return RedirectToAction("Error", "Admin", LoginToContinue);
         }
 
+        [HttpPost]
+        [ValidateAntiForgeryToken]
         public ActionResult DeleteConfirmed(int id)
         {
             if (Session["AdminData"] != null)
             {
                 Article article = db.Articles.Find(id);
+                if (article == null)
+                {
+                    return HttpNotFound();
+                }
                 db.Articles.Remove(article);
                 db.SaveChanges();
                 return RedirectToAction("Index");

@@ -37,6 +37,8 @@ namespace Project4Geeks.Controllers
             else
                 return RedirectToAction("Error", "Admin", LoginToContinue);
         }
+        [HttpPost]
+        [ValidateAntiForgeryToken]
         public ActionResult Approve(int id)
         {
             if (Session["AdminData"] != null)
@@ -71,6 +73,8 @@ namespace Project4Geeks.Controllers
         }
 
 
+        [HttpPost]
+        [ValidateAntiForgeryToken]
         public ActionResult DeleteConfirmed(int id,string page)
         {
             if (Session["AdminData"] != null)

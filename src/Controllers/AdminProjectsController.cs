@@ -55,6 +55,8 @@ namespace Project4Geeks.Controllers
         }
 
 
+        [HttpPost]
+        [ValidateAntiForgeryToken]
         public ActionResult Approve(int id)
         {
             if (Session["AdminData"] != null)
@@ -198,6 +200,8 @@ namespace Project4Geeks.Controllers
             return RedirectToAction("Error", "Admin", LoginToContinue);
         }
 
+        [HttpPost]
+        [ValidateAntiForgeryToken]
         public ActionResult DeleteConfirmed(int id)
         {
             if (Session["AdminData"] != null)

@@ -155,11 +155,17 @@ namespace Project4Geeks.Controllers
                 return RedirectToAction("Error", "Admin", LoginToContinue);
         }
 
+        [HttpPost]
+        [ValidateAntiForgeryToken]
         public ActionResult DeleteConfirmed(int id)
         {
             if (Session["AdminData"] != null)
             {
                 User user = db.Users.Find(id);
+                if (user == null)
+                {
+                    return HttpNotFound();
+                }
                 db.Users.Remove(user);
                 db.SaveChanges();
                 return RedirectToAction("Index");

@@ -194,12 +194,23 @@ namespace Project4Geeks.Controllers
                 return RedirectToAction("Error", "Home", LoginToContinue);
         }
 
+        [HttpPost]
+        [ValidateAntiForgeryToken]
         public ActionResult DeleteConfirmed(int id)
         {
             if (Session["UserData"] != null)
             {
                 User U = Session["UserData"] as User;
                 Article article = db.Articles.Find(id);
+                if (article == null)
+                {
+                    Information Missing = new Information();
+                    Missing.Title = "Error";
+                    Missing.link = "/UserArticles/Index";
+                    Missing.Description = "Context not found!";
+                    Missing.button = "Go to main page";
+                    return RedirectToAction("Error", "Home", Missing);
+                }
                 if (U.UID == article.UID)
                 {
                     db.Articles.Remove(article);
