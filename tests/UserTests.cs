@@ -78,7 +78,7 @@ namespace Project4Geeks.Tests
         }
 
         [Fact]
-        public async Task EditProfileWithNewPhoto()
+        public async Task EditOwnProfileWithNewPhoto()
         {
             var (browser, uid) = await LoggedIn();
             var form = await browser.Open($"/UserProfile/Edit/{uid}");
@@ -92,6 +92,13 @@ namespace Project4Geeks.Tests
             Assert.Contains($"<img src=\"/Content/Files/{email}.jpeg\"", details);
             var photo = await browser.GetAsync($"/Content/Files/{email}.jpeg");
             Assert.Equal("image/jpeg", photo.Content.Headers.ContentType.MediaType);
+
+            // The same form posted after logging in as someone else in this browser.
+            var other = Site.NewEmail();
+            await Register(browser, other);
+            await browser.Post("/Home/LoginValidate", ("email", other), ("password", "secret"));
+            Assert.Contains("You are not aurthorized to edit this context.", (await browser.PostFiles($"/UserProfile/Edit/{uid}", form.Form(("FName", "Otto")))).Html);
+            Assert.Equal("Anna", site.Sql($"SELECT FName FROM Users WHERE UID = {uid}"));
         }
 
         [Fact]
@@ -111,8 +118,8 @@ namespace Project4Geeks.Tests
         {
             var (browser, uid) = await LoggedIn();
             var id = await Write(browser, "Mine " + Guid.NewGuid());
-            site.Sql($"UPDATE Articles SET AID = 1 WHERE ArID = {id}");
             var form = await browser.Open($"/UserArticles/Edit/{id}");
+            site.Sql($"UPDATE Articles SET AID = 1 WHERE ArID = {id}"); // approved while the form is open
             var page = await browser.Post($"/UserArticles/Edit/{id}", form.Form(("Title", "Renamed"), ("Description", "New")));
             Assert.Equal("/UserArticles", page.Path);
             Assert.Equal($"{uid}|1|Renamed|New", site.Sql($"SELECT UID, AID, Title, Description FROM Articles WHERE ArID = {id}"));

@@ -78,6 +78,7 @@ namespace Project4Geeks.Controllers
                     db.Articles.Add(article);
                     User U = Session["UserData"] as User;
                     article.UID = U.UID;
+                    article.AID = null;
                     db.SaveChanges();
                     return RedirectToAction("Index");
                 }
@@ -143,7 +144,10 @@ namespace Project4Geeks.Controllers
                         db.Articles.Attach(article);
                         var storedValues = db.Entry(article).GetDatabaseValues();
                         if (storedValues != null)
+                        {
                             storedUID = storedValues["UID"];
+                            article.AID = (int?)storedValues["AID"];
+                        }
                     }
                     if (U.UID == article.UID && storedUID != null && object.Equals(storedUID, article.UID))
                     {

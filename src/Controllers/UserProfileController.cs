@@ -29,9 +29,7 @@ namespace Project4Geeks.Controllers
                     info.button = "Go to main page";
                     return RedirectToAction("Error", "Home", info);
                 }
-                User u =Session["UserData"] as User;
-
-                return View(u);
+                return View(user);
             }
             return RedirectToAction("Error","Home",LoginToContinue);
         }
@@ -85,7 +83,7 @@ namespace Project4Geeks.Controllers
             if (Session["UserData"] != null)
             {
 
-                if (ModelState.IsValid)
+                if (ModelState.IsValid && (Session["UserData"] as User).UID == user.UID)
                 {
 
                     for (int i = 0; i < Request.Files.Count; i++)
