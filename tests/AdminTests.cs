@@ -47,7 +47,7 @@ namespace Project4Geeks.Tests
         }
 
         [Fact]
-        public async Task CreateUserRefusesTakenEmailAndSecondImage()
+        public async Task CreateUserRefusesTakenEmailAndSecondImageAndSavesNoOtherFile()
         {
             var browser = await Admin();
             var email = Site.NewEmail();
@@ -62,6 +62,9 @@ namespace Project4Geeks.Tests
             Assert.Equal("/Admin/Error", two.Path);
             Assert.Contains("You can upload only 1 image.", two.Html);
             Assert.Equal("0", site.Sql($"SELECT COUNT(*) FROM Users WHERE RollNo = 'other{email}'"));
+            fields[2].Item2 = "text" + email;
+            await browser.PostFiles("/AdminUsers/CreateUser", fields, ("photo", "cv.txt", "text/plain"));
+            Assert.Equal("1", site.Sql($"SELECT COUNT(*) FROM Users WHERE RollNo = 'text{email}' AND Image IS NULL"));
         }
 
         [Fact]

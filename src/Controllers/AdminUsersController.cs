@@ -85,9 +85,13 @@ namespace Project4Geeks.Controllers
             for(int i=0;i< Request.Files.Count; i++)
             {
                 HttpPostedFileBase file = Request.Files[i];
-                string[] test2 = file.ContentType.Split('/');                
-                string fileName = "~/Content/Files/" + temp.RollNo + "." + test2[1];                
-                temp.Image =  "/Content/Files/" +temp.RollNo + "." + test2[1];
+                string name = HomeController.PhotoFileName(temp.RollNo, file.ContentType);
+                if (name == null)
+                {
+                    continue;
+                }
+                string fileName = "~/Content/Files/" + name;
+                temp.Image =  "/Content/Files/" + name;
                 file.SaveAs(Server.MapPath(fileName));
             }
             db.Users.Add(temp);

@@ -108,7 +108,7 @@ namespace Project4Geeks.Controllers
             return RedirectToAction("Error", "Home", obj);
         }
 
-        private static string PhotoFileName(string rollNo, string contentType)
+        internal static string PhotoFileName(string rollNo, string contentType)
         {
             var parts = (contentType ?? "").Split('/');
             if (rollNo == null || parts.Length < 2)
