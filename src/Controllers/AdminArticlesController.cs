@@ -41,7 +41,7 @@ namespace Project4Geeks.Controllers
                 {
                     return HttpNotFound();
                 }
-                article.AID = 1;
+                article.AID = (Session["AdminData"] as Admin).AID;
                 db.Entry(article).State = EntityState.Modified;
                 db.SaveChanges();
                 return RedirectToAction("Index");

@@ -48,7 +48,7 @@ namespace Project4Geeks.Controllers
                 {
                     return HttpNotFound();
                 }
-                question.AID = 1;
+                question.AID = (Session["AdminData"] as Admin).AID;
                 db.Entry(question).State = EntityState.Modified;
                 db.SaveChanges();
                 return RedirectToAction("Index");

@@ -67,7 +67,7 @@ namespace Project4Geeks.Controllers
                     return HttpNotFound();
                 }
 
-                project.AID = 1;
+                project.AID = (Session["AdminData"] as Admin).AID;
                 db.Entry(project).State = EntityState.Modified;
                 db.SaveChanges();
                 return RedirectToAction("index");
