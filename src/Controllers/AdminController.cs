@@ -66,5 +66,11 @@ namespace Project4Geeks.Controllers
         {
             return View(Obj);
         }
+
+        protected override void Dispose(bool disposing)
+        {
+            db.Dispose();
+            base.Dispose(disposing);
+        }
     }
 }

@@ -143,5 +143,11 @@ namespace Project4Geeks.Controllers
             return RedirectToAction("Index");
 
         }
+
+        protected override void Dispose(bool disposing)
+        {
+            dc.Dispose();
+            base.Dispose(disposing);
+        }
     }
 }
