@@ -97,7 +97,9 @@ namespace Project4Geeks.Tests
             var other = Site.NewEmail();
             await Register(browser, other);
             await browser.Post("/Home/LoginValidate", ("email", other), ("password", "secret"));
-            Assert.Contains("You are not aurthorized to edit this context.", (await browser.PostFiles($"/UserProfile/Edit/{uid}", form.Form(("FName", "Otto")))).Html);
+            var refused = await browser.PostFiles($"/UserProfile/Edit/{uid}", form.Form(("FName", "Otto")));
+            Assert.Contains("You are not aurthorized to edit this context.", refused.Html);
+            Assert.Contains($"<a href=\"/UserProfile/Index/{site.Sql($"SELECT UID FROM Users WHERE RollNo = '{other}'")}\">", refused.Html);
             Assert.Equal("Anna", site.Sql($"SELECT FName FROM Users WHERE UID = {uid}"));
         }
 

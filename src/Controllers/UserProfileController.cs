@@ -112,7 +112,7 @@ namespace Project4Geeks.Controllers
                 {
                     Information info = new Information();
                     info.Title = "Error";
-                    info.link = "/UserProfile/Index";
+                    info.link = "/UserProfile/Index/" + u.UID;
                     info.Description = "You are not aurthorized to edit this context.";
                     info.button = "Go to main page";
                     return RedirectToAction("Error", "Home", info);
