@@ -82,8 +82,8 @@ namespace Project4Geeks.Controllers
         {
             if (Session["UserData"] != null)
             {
-
-                if (ModelState.IsValid && (Session["UserData"] as User).UID == user.UID)
+                User u = Session["UserData"] as User;
+                if (ModelState.IsValid && u.UID == user.UID)
                 {
 
                     for (int i = 0; i < Request.Files.Count; i++)
@@ -103,7 +103,6 @@ namespace Project4Geeks.Controllers
                     db.SaveChanges();
                     return RedirectToAction("Index", new { id = user.UID });
                 }
-                User u = Session["UserData"] as User;
                 if (u.UID == user.UID)
                 {
                     return View(user);
