@@ -42,13 +42,13 @@ namespace Project4Geeks.Controllers
             if (Session["AdminData"] != null)
             {
 
-                IQueryable<Project> NonApprovedProjects;
+                IQueryable<Project> ApprovedProjects;
 
                 var projects = db.Projects.Include(p => p.Admin).Include(p => p.Language).Include(p => p.User);
 
-                NonApprovedProjects = db.Projects.Where(n => n.AID != null);
+                ApprovedProjects = db.Projects.Where(n => n.AID != null);
 
-                return View(NonApprovedProjects.ToList());
+                return View(ApprovedProjects.ToList());
             }
 
             return RedirectToAction("Error", "Admin", LoginToContinue);
