@@ -24,7 +24,6 @@ namespace Project4Geeks.Controllers
         {
             if (Session["AdminData"] != null)
             {
-                var articles = db.Articles.Include(a => a.Admin).Include(a => a.User).Include(a => a.Language);
                 var newArt = db.Articles.Where(n => n.AID == null);
                 return View(newArt.ToList());
             }
@@ -52,7 +51,6 @@ namespace Project4Geeks.Controllers
         {
             if (Session["AdminData"] != null)
             {
-                var articles = db.Articles.Include(a => a.Admin).Include(a => a.User).Include(a => a.Language);
                 var approvedArticles = db.Articles.Where(n => n.AID != null);
                 return View(approvedArticles.ToList());
             }

@@ -26,8 +26,6 @@ namespace Project4Geeks.Controllers
 
                 IQueryable<Project> NonApprovedProjects;
 
-                var projects = db.Projects.Include(p => p.Admin).Include(p => p.Language).Include(p => p.User);
-
                 NonApprovedProjects = db.Projects.Where(n => n.AID == null);
 
                 return View(NonApprovedProjects.ToList());
@@ -43,8 +41,6 @@ namespace Project4Geeks.Controllers
             {
 
                 IQueryable<Project> ApprovedProjects;
-
-                var projects = db.Projects.Include(p => p.Admin).Include(p => p.Language).Include(p => p.User);
 
                 ApprovedProjects = db.Projects.Where(n => n.AID != null);
 
