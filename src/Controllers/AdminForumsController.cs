@@ -19,8 +19,8 @@ namespace Project4Geeks.Controllers
         {
             if (Session["AdminData"] != null)
             {
-                var question1 = db.Questions.Include(q => q.Admin).Include(q => q.Language).Include(q => q.User);
-                var list = question1.Where(n => n.AID == null);
+                var questions = db.Questions.Include(q => q.Admin).Include(q => q.Language).Include(q => q.User);
+                var list = questions.Where(n => n.AID == null);
                 return View(list.ToList());
             }
             else
@@ -30,8 +30,8 @@ namespace Project4Geeks.Controllers
         {
             if (Session["AdminData"] != null)
             {
-                var question1 = db.Questions.Include(q => q.Admin).Include(q => q.Language).Include(q => q.User);
-                var list = question1.Where(n => n.AID != null);
+                var questions = db.Questions.Include(q => q.Admin).Include(q => q.Language).Include(q => q.User);
+                var list = questions.Where(n => n.AID != null);
                 return View(list.ToList());
             }
             else
