@@ -55,8 +55,8 @@ namespace Project4Geeks.Controllers
         public ActionResult CreateUser(User user)
         {
             if (Session["AdminData"] != null) { 
-            var test = Request["Email"];
-            var matches = db.Users.Where(n => n.RollNo == test);
+            var email = Request["Email"];
+            var matches = db.Users.Where(n => n.RollNo == email);
             if (matches.Any())
             {
                 Information I = new Information();
@@ -68,11 +68,11 @@ namespace Project4Geeks.Controllers
             }
 
 
-            User temp = new User();
-            temp.FName = Request["Fname"];
-            temp.LName = Request["Lname"];
-            temp.Password = Request["pass"];
-            temp.RollNo = Request["Email"];
+            User newUser = new User();
+            newUser.FName = Request["Fname"];
+            newUser.LName = Request["Lname"];
+            newUser.Password = Request["pass"];
+            newUser.RollNo = Request["Email"];
             if(Request.Files.Count > 1)
             {
                 Information Info = new Information();
@@ -85,16 +85,16 @@ namespace Project4Geeks.Controllers
             for(int i=0;i< Request.Files.Count; i++)
             {
                 HttpPostedFileBase file = Request.Files[i];
-                string name = HomeController.PhotoFileName(temp.RollNo, file.ContentType);
-                if (name == null)
+                string fileName = HomeController.PhotoFileName(newUser.RollNo, file.ContentType);
+                if (fileName == null)
                 {
                     continue;
                 }
-                string fileName = "~/Content/Files/" + name;
-                temp.Image =  "/Content/Files/" + name;
-                file.SaveAs(Server.MapPath(fileName));
+                string path = "~/Content/Files/" + fileName;
+                newUser.Image =  "/Content/Files/" + fileName;
+                file.SaveAs(Server.MapPath(path));
             }
-            db.Users.Add(temp);
+            db.Users.Add(newUser);
             db.SaveChanges();
             return RedirectToAction("index");
             }

@@ -34,10 +34,10 @@ namespace Project4Geeks.Controllers
             // Object of User Model Class
 
             User obj = new User();
-           string test = Request["Email"];
+           string email = Request["Email"];
                  
-            var temp = dc.Users.Where(n=>n.RollNo==test).Any();
-            if (temp==true)
+            var emailTaken = dc.Users.Where(n=>n.RollNo==email).Any();
+            if (emailTaken==true)
             {
                 Information information = new Information();
                 information.Title = "Not A valid Email";
@@ -64,9 +64,9 @@ namespace Project4Geeks.Controllers
                 {
                     continue;
                 }
-                var temp1 = "~/Content/Files/" + fileName;
+                var path = "~/Content/Files/" + fileName;
                 obj.Image = "/Content/Files/" + fileName;
-                file.SaveAs(Server.MapPath(temp1));
+                file.SaveAs(Server.MapPath(path));
             }
 
             /* Save the Object in User Database*/

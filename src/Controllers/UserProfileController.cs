@@ -95,9 +95,9 @@ namespace Project4Geeks.Controllers
                         {
                             continue;
                         }
-                        var temp = "~/Content/Files/" + fileName;
+                        var path = "~/Content/Files/" + fileName;
                         user.Image = "/Content/Files/" + fileName;
-                        file.SaveAs(Server.MapPath(temp));
+                        file.SaveAs(Server.MapPath(path));
                     }
                     db.Entry(user).State = EntityState.Modified;
                     db.SaveChanges();
